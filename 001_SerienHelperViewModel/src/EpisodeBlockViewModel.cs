@@ -1,6 +1,5 @@
 using SerienHelper.API.DataModel;
 using SerienHelper.API.LanguageHandling;
-using SerienHelper.API.SerienAdapter;
 using System.Collections.Generic;
 using System.Runtime.InteropServices.JavaScript;
 
@@ -20,7 +19,7 @@ namespace SerienHelper.ViewModel
         /// <summary>
         /// Left null until it is set; reading it before then gives null.
         /// </summary>
-        public LanguagePair LanguagePair { get; set; } = null!;
+        public LanguagePair? LanguagePair { get; set; } = null!;
         public int SeasonNr { get; set; } = -1;
         public string Title { get; set; } = "";
         public string Path { get; set; } = "";

@@ -12,7 +12,8 @@ public class Season
     {
         None,
         Season,
-        Special
+        Special,
+        Movie
     }
 
     public int Nr { get; set; }
@@ -100,7 +101,7 @@ public class Season
         {
             return Path.Combine(baseFolderPath, "special" + audioTitle);
         }
-        // A None season has no folder.
+        // A None or Movie season has no folder.
         return null;
     }
 }
