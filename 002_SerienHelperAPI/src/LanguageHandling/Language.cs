@@ -6,7 +6,7 @@ namespace SerienHelper.API.LanguageHandling;
 /// Describes one language by its ISO 639 names and codes; instances are meant to be compared by
 /// reference, since Equals is not overridden.
 /// </summary>
-public class Language
+public partial class Language
 {
     public string ISOName { get; internal set; } = "";
     public string TwoLetterCode { get; internal set; } = "";
