@@ -22,8 +22,8 @@ namespace SerienHelper.API
     {
         public string BasePath { get; set; } = basePath;
         /// <summary>
-        /// Matched against the end of each file name with a case-sensitive EndsWith, so "EP.MKV" is
-        /// not counted as a video file.
+        /// Matched against the end of each file name without regard to case, so "EP.MKV" is counted
+        /// as a video file too.
         /// </summary>
         public static List<string> VideoFileTypes { get; set; } = [
             "mp4",
@@ -200,14 +200,14 @@ namespace SerienHelper.API
 
                 // Lazy query, re-enumerated for each episode in the loop below.
                 var localEpisodeFiles = Directory.GetFiles(fullSeasonPath, filter)
-                    .Where(x => VideoFileTypes.Any(y => x.EndsWith(y)));
+                    .Where(x => VideoFileTypes.Any(y => x.EndsWith(y, StringComparison.OrdinalIgnoreCase)));
                 var externalEpisodeFiles = season.Episodes.Where(x => x.Languages.Contains(languagePair));
                 foreach (var episode in externalEpisodeFiles)
                 {
                     var identifier = episode.GetEpisodeFileIdentifier(season);
                     if(
                         !localEpisodeFiles.Any(x => Path.GetFileName(x).StartsWith(identifier)) &&
-                        !ignoreList.HasEntry(basePath, seasonPath, episode.Nr)
+                        !ignoreList.HasEntry(BasePath, seasonPath, episode.Nr)
                         )
                     {
                         seasonBlock.Episodes.Add(episode);

@@ -95,9 +95,10 @@ public class SiteTests : IDisposable
         var folder = new AniworldHandler().CreateFolderFromUrl(AniworldUrl, root)!;
         Directory.Delete(Path.Combine(folder, "02"));
         File.Delete(Path.Combine(folder, "info.txt"));
-        File.WriteAllText(Path.Combine(folder, "01", "S01E01 Der erste Tag.mkv"), "");
-        var ignoreList = new IgnoreList { new IgnoreListEntry("Sternenfeuer Akademie/01") { EpisodeNr = 2 } };
-        var logic = new Logic(root);
+        File.WriteAllText(Path.Combine(folder, "01", "S01E01 Der erste Tag.MKV"), "");
+        var ignoreList = new IgnoreList { new IgnoreListEntry(root + "/Sternenfeuer Akademie/01") { EpisodeNr = 2 } };
+        var logic = new Logic(Path.Combine(root, "elsewhere"));
+        logic.BasePath = root;
 
         var result = logic.Compare("Sternenfeuer Akademie", ECompareType.full, EInfoType.all, ignoreList, []);
         Assert.Equal(("Sternenfeuer Akademie", true), (result.ShowTitle, result.IsFolderFound));
