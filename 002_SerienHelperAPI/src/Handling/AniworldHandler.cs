@@ -21,7 +21,7 @@ namespace SerienHelper.API.Handling
         /// </summary>
         public override ShowInfo? GetShowInfo(string url, bool getEpisodeDesc = true)
         {
-            WebClient client = new();
+            using WebClient client = new();
             // Asks for German pages, since the patterns below match the German page text such as
             // "Staffeln:".
             client.Headers.Add("Accept-Language", "de-de,de;q=0.8,en-us;q=0.5,en;q=0.3");
@@ -44,8 +44,8 @@ namespace SerienHelper.API.Handling
 
         /// <summary>
         /// Regex scraping of the show page; a pattern that does not match leaves its field as an
-        /// empty string or empty list. ImageUrl is always prefixed with BaseUrl, so a missing cover
-        /// gives just the site root.
+        /// empty string or empty list. ImageUrl is prefixed with BaseUrl, and empty when the page
+        /// has no cover.
         /// </summary>
         public override ShowInfo GetShowInfoFromHtml(string html, string url, bool getEpisodeDesc = true)
         {
@@ -64,7 +64,7 @@ namespace SerienHelper.API.Handling
                 Title = showTitleMatch.Groups[1].Value,
                 Description = descMatch.Groups[1].Value,
                 Url = url,
-                ImageUrl = BaseUrl + coverMatch.Groups[1].Value,
+                ImageUrl = coverMatch.Success ? BaseUrl + coverMatch.Groups[1].Value : "",
                 ProductionStart = startDateMatch.Groups[1].Value,
                 ProductionEnd = endDateMatch.Groups[1].Value,
                 Regie = regieMatchColl.Select(x => x.Groups[1].Value).ToList(),
@@ -97,7 +97,7 @@ namespace SerienHelper.API.Handling
             {
                 // This client is created without the Accept-Language header used for the show
                 // page.
-                WebClient seasonWebClient = new();
+                using WebClient seasonWebClient = new();
                 string? seasonHtml = null;
                 try
                 {
@@ -216,10 +216,9 @@ namespace SerienHelper.API.Handling
                                         {
                                             showUrl = BaseUrl + showUrl;
                                         }
-                                        // Dictionary.Add throws on a duplicate URL, and the catch
-                                        // below then ends the whole scan, keeping only the pages
-                                        // gathered so far.
-                                        foundResults.Add(showUrl, h3Node.InnerText);
+                                        // A show listed twice, on one page or across pages, is
+                                        // kept once.
+                                        foundResults.TryAdd(showUrl, h3Node.InnerText);
                                     }
                                 }
                             }

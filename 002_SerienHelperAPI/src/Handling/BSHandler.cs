@@ -173,7 +173,7 @@ namespace SerienHelper.API.Handling
 
         private static string? Download(string url)
         {
-            WebClient client = new();
+            using WebClient client = new();
             client.Headers.Add("Accept-Language", "de-de,de;q=0.8,en-us;q=0.5,en;q=0.3");
             try
             {

@@ -135,7 +135,7 @@ namespace SerienHelper.API.Handling
 
         private void DownloadImage(ShowInfo showInfo, string folderpath)
         {
-            WebClient webClient = new();
+            using WebClient webClient = new();
             // Always saved as folder.jpg, whatever format the image URL has, matching the name
             // CompareStructure checks.
             webClient.DownloadFile(showInfo.ImageUrl, System.IO.Path.Combine(folderpath, "folder.jpg"));
