@@ -27,8 +27,7 @@ public class LanguageKeyConverter : JsonConverter<Language>
     public override Language ReadAsPropertyName(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
     {
         string? langKey = reader.GetString();
-        Language result = Language.GetLanguage(langKey, Language.ELanguageCodeType.All) ?? throw new InvalidOperationException("Language " + langKey + " not found!");
-        return result;
+        return Language.GetLanguage(langKey, Language.ELanguageCodeType.All) ?? throw new InvalidOperationException("Language " + langKey + " not found!");
     }
 
     public override void WriteAsPropertyName(Utf8JsonWriter writer, Language value, JsonSerializerOptions options)
