@@ -19,7 +19,7 @@ namespace SerienHelper.ViewModel
         /// <summary>
         /// Left null until it is set; reading it before then gives null.
         /// </summary>
-        public LanguagePair? LanguagePair { get; set; } = null!;
+        public LanguagePair? LanguagePair { get; set; } = null;
         public int SeasonNr { get; set; } = -1;
         public string Title { get; set; } = "";
         public string Path { get; set; } = "";
